@@ -110,9 +110,7 @@ public class ExcelManipulator
         var c = worksheet.GetRow(rowNr).GetCell(columnNr, MissingCellPolicy.CREATE_NULL_AS_BLANK);
 
         //style 
-        c.CellStyle ??= _workbook.CreateCellStyle();
-
-        c.CellStyle.GetFont(_workbook).Boldweight = (short)FontBoldWeight.Bold;
+        c.CellStyle = CreateBoldStyle(c.CellStyle);
     }
 
     /// <summary>
@@ -136,9 +134,7 @@ public class ExcelManipulator
     {
         var row = worksheet.GetRow(rowNr);
 
-        row.RowStyle ??= _workbook.CreateCellStyle();
-
-        row.RowStyle.GetFont(_workbook).Boldweight = (short)FontBoldWeight.Bold;
+        row.RowStyle = CreateBoldStyle(row.RowStyle);
     }
 
     /// <summary>
@@ -160,8 +156,7 @@ public class ExcelManipulator
     {
         foreach (ICell cell in worksheet.GetRow(rowNr).Cells)
         {
-            cell.CellStyle ??= _workbook.CreateCellStyle();
-            cell.CellStyle.GetFont(_workbook).Boldweight = (short)FontBoldWeight.Bold;
+            cell.CellStyle = CreateBoldStyle(cell.CellStyle);
         }
     }
 
@@ -173,6 +168,22 @@ public class ExcelManipulator
     public virtual void SetRowCellsBold(string worksheet, int rowNr)
     {
         SetRowCellsBold(GetSheet(worksheet), rowNr);
+    }
+
+    /// <summary>
+    /// Creates a copy of the given style (if any) with a bold copy of its font, leaving the shared style and font as they are.
+    /// </summary>
+    /// <param name="style">Current style.</param>
+    protected virtual ICellStyle CreateBoldStyle(ICellStyle style)
+    {
+        var bold = _workbook.CreateCellStyle();
+        if (style != null) bold.CloneStyleFrom(style);
+
+        var font = _workbook.CreateFont();
+        font.CloneStyleFrom(bold.GetFont(_workbook));
+        font.Boldweight = (short)FontBoldWeight.Bold;
+        bold.SetFont(font);
+        return bold;
     }
 
     /// <summary>
@@ -350,8 +361,8 @@ public class ExcelManipulator
     {
         if (cell == null) return default(T);
 
-        var result = (T)ReadCell(cell, typeof(T));
-        return result == null ? default(T) : result;
+        var result = ReadCell(cell, typeof(T));
+        return result == null ? default(T) : (T)result;
     }
 
 
