@@ -181,7 +181,7 @@ public class ExcelManipulator
 
         var font = _workbook.CreateFont();
         font.CloneStyleFrom(bold.GetFont(_workbook));
-        font.Boldweight = (short)FontBoldWeight.Bold;
+        font.IsBold = true;
         bold.SetFont(font);
         return bold;
     }
