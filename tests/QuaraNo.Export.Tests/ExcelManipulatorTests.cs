@@ -18,10 +18,9 @@ public class ExcelManipulatorTests : IDisposable
         Directory.Delete(_folder, true);
     }
 
-    private static XSSFWorkbook Load(string filename)
+    private static IWorkbook Load(string filename)
     {
-        using var stream = File.OpenRead(filename);
-        return new XSSFWorkbook(stream);
+        return new ExcelFile { Filename = filename }.CreateWorkbook();
     }
 
     [Fact]
