@@ -33,7 +33,9 @@ public class ExcelFileTests : IDisposable
         var row = first.CreateRow(1);
         row.CreateCell(0).SetCellValue("a");
         row.CreateCell(2).SetCellValue(true);
-        first.CreateRow(2).CreateCell(1).SetCellValue(2.5);
+        var last = first.CreateRow(2);
+        last.CreateCell(1).SetCellValue(2.5);
+        last.CreateCell(2).SetCellErrorValue(FormulaError.DIV0.Code);
         workbook.CreateSheet("Second").CreateRow(0).CreateCell(0).SetCellValue("only");
         var filename = Path.Combine(_folder, "book." + extension);
         using (var stream = File.Create(filename))
@@ -43,7 +45,7 @@ public class ExcelFileTests : IDisposable
 
         var file = new ExcelFile { Filename = filename };
         Assert.Equal(new List<string> { "First", "Second" }, file.Sheets());
-        Assert.Equal(2, file.Count);
+        Assert.Equal(3, file.Count);
 
         var read = new List<string>();
         foreach (SimpleRecordCache record in file)
@@ -51,18 +53,18 @@ public class ExcelFileTests : IDisposable
             read.Add($"{record.RecordNr}:{record.Fields.Count}:{record["col_0"]}|{record[1]}|{record["col_2"]}");
         }
 
-        Assert.Equal(new List<string> { "0:3:name||ok", "1:3:a||True", "2:3:|2.5|" }, read);
+        Assert.Equal(new List<string> { "0:3:name||ok", "1:3:a||True", "2:3:|2.5|#DIV/0!" }, read);
         Assert.Same(extension == "xls" ? Application.MSExcel : Application.MSExcel2007, file.FileType);
 
         file.UseSheet("Second");
-        Assert.Equal(0, file.Count);
+        Assert.Equal(1, file.Count);
         foreach (SimpleRecordCache record in file)
         {
             Assert.Equal("only", record[0]);
         }
 
         file.UseSheet(0);
-        Assert.Equal(2, file.Count);
+        Assert.Equal(3, file.Count);
     }
 
     [Fact]

@@ -99,7 +99,7 @@ public class ExcelFile : FileCollectionBase, iWillowDataCollectionCount
 
     public override int Count
     {
-        get { return CreateWorkbook().GetSheetAt(_sheet).LastRowNum; }
+        get { return CreateWorkbook().GetSheetAt(_sheet).LastRowNum + 1; }
     }
 
     public override IEnumerator GetEnumerator()
@@ -234,7 +234,7 @@ public class ExcelFile : FileCollectionBase, iWillowDataCollectionCount
                             break;
 
                         default:
-                            list.Add(cell.StringCellValue);
+                            list.Add(cell.ToString());
                             break;
                     }
                 }
