@@ -114,7 +114,7 @@ public class ExcelFile : FileCollectionBase, iWillowDataCollectionCount
         private ISheet worksheet;
         private int _position = -1;
 
-        private int minumumColumns = -1;
+        private int minimumColumns = -1;
         private SimpleRecordCache _record;
         private  string _fieldPrefix;
 
@@ -239,9 +239,9 @@ public class ExcelFile : FileCollectionBase, iWillowDataCollectionCount
                     }
                 }
 
-                if (minumumColumns < list.Count)
+                if (minimumColumns < list.Count)
                 {
-                    minumumColumns = list.Count;
+                    minimumColumns = list.Count;
                 }
                 if (_record == null || _record.Fields.Count < list.Count )
                 {
@@ -255,9 +255,9 @@ public class ExcelFile : FileCollectionBase, iWillowDataCollectionCount
                     _record = new SimpleRecordCache(fields);
                 }
 
-                if (minumumColumns > 0)
+                if (minimumColumns > 0)
                 {
-                    while (list.Count < minumumColumns)
+                    while (list.Count < minimumColumns)
                     {
                         list.Add(null);
                     }
