@@ -64,7 +64,7 @@ public class ExcelFile : FileCollectionBase, iWillowDataCollectionCount
 
     public virtual IWorkbook CreateWorkbook(Stream stream)
     {
-        var workbook = NPOI.SS.UserModel.WorkbookFactory.Create(stream);
+        var workbook = WorkbookFactory.Create(stream);
 
         if (workbook is XSSFWorkbook)
         {
