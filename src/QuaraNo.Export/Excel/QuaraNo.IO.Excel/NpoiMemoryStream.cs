@@ -20,7 +20,9 @@ public class NpoiMemoryStream : System.IO.MemoryStream
     /// <summary>
     /// Whether to allow actual close.
     /// </summary>
-    public bool AllowClose { get; set; }/// <summary>
+    public bool AllowClose { get; set; }
+
+    /// <summary>
     /// Overridden to conditionally perform actual close.
     /// </summary>
     public override void Close()
