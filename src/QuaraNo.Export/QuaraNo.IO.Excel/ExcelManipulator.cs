@@ -53,8 +53,7 @@ public class ExcelManipulator
     {
         var w = _workbook ?? throw new Exception("No workbook loaded or created");
 
-        var t = w.GetSheet(workSheet);
-        if (t != null)
+        if (w.GetSheet(workSheet) != null)
         {
             throw new Exception("Worksheet already exists");
         }
